@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests;
+
+// Drives the host's commands on this repo's folder, as typed lines do.
+public class HostTests
+{
+    private static readonly string Root = FindRoot(AppContext.BaseDirectory);
+    private Host host = new(Root);
+
+    private static string FindRoot(string dir) =>
+        File.Exists(Path.Combine(dir, "About", "About.xml")) ? dir : FindRoot(Path.GetDirectoryName(dir.TrimEnd('/')));
+
+    private string Run(params string[] lines) => string.Concat(lines.Select(host.Run));
+
+    // The lines of a frame with the given kind whose text starts with the given text.
+    private static string[] Lines(string frame, string kind, string text = "") =>
+        frame.Split('\n').Where(l => l.StartsWith(kind + " ") && l.Split(' ', 3)[2].StartsWith(text)).ToArray();
+
+    private static float[] RectOf(string line) => line.Split(' ')[1].Split(',').Select(float.Parse).ToArray();
+
+    private static string Center(string line)
+    {
+        float[] r = RectOf(line);
+        return $"{r[0] + r[2] / 2} {r[1] + r[3] / 2}";
+    }
+
+    private string Click(string frame, string kind, string text) => Run("click " + Center(Lines(frame, kind, text)[0]), "draw");
+
+    // The lines drawn on the row of a species in the table.
+    private static string[] Row(string frame, string species)
+    {
+        float y = RectOf(Lines(frame, "label", species).Last())[1];
+        return frame.Split('\n').Where(l => l.Contains(' ') && l.Split(' ')[1].Contains(',') && RectOf(l)[1] == y).ToArray();
+    }
+
+    private string ClickInRow(string frame, string species, string kind, int index = 0) =>
+        Run("click " + Center(Row(frame, species).Where(l => l.StartsWith(kind + " ")).ElementAt(index)), "draw");
+
+    private string ManageTab(params string[] setup)
+    {
+        string frame = Run(setup.Append("open").Append("draw").ToArray());
+        return Click(frame, "tab", "Manage animals");
+    }
+
+    [Fact]
+    public void AnimalsTabShowsGameListThenSpeciesTable()
+    {
+        string frame = Run("race Muffalo muffalo", "race Human human humanlike", "pawn Muffalo colony 5000",
+            "pawn Human colony 90000", "open", "draw");
+        Assert.Contains("AnimalManager.MainTabWindow_AnimalManager", Lines(frame, "window")[0]);
+        Assert.Single(Lines(frame, "tab", "All animals (selected)"));
+        Assert.Single(Lines(frame, "tab", "Manage animals"));
+        Assert.Single(Lines(frame, "label", "Muffalo 1"));
+        Assert.Empty(Lines(frame, "label", "Human"));
+
+        frame = Click(frame, "tab", "Manage animals");
+        foreach (string header in new[] { "Default area", "Apply", "Target count", "Tame", "Slaughter" })
+        {
+            Assert.Single(Lines(frame, "label", header));
+        }
+        Assert.Single(Lines(frame, "label", "Muffalo"));
+        Assert.DoesNotContain(frame.Split('\n'), l => l.Contains('_') && !l.StartsWith("window"));
+        Assert.StartsWith("error", host.Run("pawn Cow colony 1"));
+        Assert.StartsWith("error", host.Run("tick x"));
+        Assert.StartsWith("error", host.Run("bogus"));
+    }
+}
