@@ -275,6 +275,11 @@ namespace AnimalManager
             Rect labelRect = new Rect(cX[cName], 0f, cW[cName], rowHeight);
             Widgets.Label(labelRect, def.label.CapitalizeFirst());
             TooltipHandler.TipRegion(labelRect, def.description);
+            // A click on the name opens the species' gender settings.
+            if (Widgets.ButtonInvisible(labelRect))
+            {
+                Find.WindowStack.Add(new Dialog_GenderControl(def));
+            }
 
             // allowed area toolbox
             AreaAllowedGUI_General.DoAllowedAreaSelectors(new Rect(cX[cAllowedArea], 0f, cW[cAllowedArea], rowHeight),

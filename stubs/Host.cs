@@ -108,6 +108,9 @@ namespace Stubs
             return def;
         }
 
+        private static string Rest(string line) =>
+            line.Trim().Split(' ', 2) is [_, string rest] ? rest.Trim() : throw new FormatException("missing argument");
+
         // Runs one command line and returns what it prints.
         public string Run(string line)
         {
@@ -139,7 +142,7 @@ namespace Stubs
                     DefDatabase.Add(new ThingDef { defName = a[1], label = a[2], race = new RaceProperties { Animal = !humanlike, Humanlike = humanlike } });
                     return null;
                 case "area":
-                    Find.AreaManager.Add(line.Trim().Substring(5).Trim(), true);
+                    Find.AreaManager.Add(Rest(line), true);
                     return null;
                 case "pawn":
                     Pawn pawn = new()
@@ -211,10 +214,10 @@ namespace Stubs
                         $"{AreaUtility.AreaAllowedLabel_Area(p.playerSettings.AreaRestriction)} " +
                         $"{string.Join(",", Find.DesignationManager.allDesignations.Where(d => d.target == p).Select(d => d.def.defName).DefaultIfEmpty("-"))}\n"));
                 case "save":
-                    Scribe.SaveComponents(Find.Map, line.Trim().Substring(5).Trim());
+                    Scribe.SaveComponents(Find.Map, Rest(line));
                     return null;
                 case "load":
-                    Scribe.LoadComponents(Find.Map, line.Trim().Substring(5).Trim());
+                    Scribe.LoadComponents(Find.Map, Rest(line));
                     return null;
                 default:
                     return "error: unknown command " + a[0] + "\n";

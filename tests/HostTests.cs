@@ -37,7 +37,7 @@ public class HostTests
     private static string[] Row(string frame, string species)
     {
         float y = RectOf(Lines(frame, "label", species).Last())[1];
-        return frame.Split('\n').Where(l => l.Contains(' ') && l.Split(' ')[1].Contains(',') && RectOf(l)[1] == y).ToArray();
+        return frame.Split('\n').Where(l => l.Contains(' ') && l.Split(' ')[1].Contains(',') && RectOf(l)[1] - y is >= 0 and < 30).ToArray();
     }
 
     private string ClickInRow(string frame, string species, string kind, int index = 0) =>
@@ -70,5 +70,52 @@ public class HostTests
         Assert.StartsWith("error", host.Run("pawn Cow colony 1"));
         Assert.StartsWith("error", host.Run("tick x"));
         Assert.StartsWith("error", host.Run("bogus"));
+    }
+
+    [Fact]
+    public void SectionSwitchAndCollapse()
+    {
+        string frame = ManageTab("race Muffalo muffalo", "race Cow cow", "pawn Muffalo colony 5", "pawn Cow wild 5");
+        Assert.Equal(["Cow", "Muffalo"], Lines(frame, "label").Select(l => l.Split(' ')[2]).Where(t => t is "Cow" or "Muffalo"));
+        frame = Run("click " + Center(Lines(frame, "checkbox")[0]), "draw");
+        Assert.EndsWith("content 730x90", Lines(frame, "scroll")[0]);
+        Assert.Single(Lines(frame, "label", "Muffalo"));
+        Assert.Empty(Lines(frame, "label", "Cow"));
+        frame = Click(frame, "button", "Reveal");
+        Assert.EndsWith("content 730x120", Lines(frame, "scroll")[0]);
+        Assert.Single(Lines(frame, "label", "Cow"));
+        frame = Click(frame, "button", "Collapse");
+        Assert.EndsWith("content 730x90", Lines(frame, "scroll")[0]);
+        Assert.Empty(Lines(frame, "label", "Muffalo"));
+    }
+
+    [Fact]
+    public void AreaCellAndApplyButton()
+    {
+        string frame = ManageTab("race Muffalo muffalo", "race Cow cow", "area Pen", "pawn Muffalo colony 5",
+            "pawn Muffalo wild 5", "pawn Cow colony 5");
+        Assert.Equal(3, Row(frame, "Muffalo").Count(l => l.StartsWith("texture ")));
+        frame = ClickInRow(frame, "Muffalo", "texture", 2);
+        string[] row = Row(frame, "Muffalo");
+        Assert.Equal(RectOf(row.Single(l => l.StartsWith("texture") && l.EndsWith("Pen"))), RectOf(row.Single(l => l.StartsWith("box"))));
+        ClickInRow(frame, "Muffalo", "button");
+        Assert.Equal("1 Muffalo colony 5 Pen -\n2 Muffalo wild 5 Unrestricted -\n3 Cow colony 5 Unrestricted -\n", Run("pawns"));
+    }
+
+    [Fact]
+    public void CountBoxFieldAndSwitches()
+    {
+        string frame = ManageTab("race Muffalo muffalo", "pawn Muffalo colony 5", "pawn Muffalo colony 6", "pawn Muffalo wild 5");
+        frame = ClickInRow(frame, "Muffalo", "checkbox", 1);
+        Assert.EndsWith("off disabled", Row(frame, "Muffalo").Last(l => l.StartsWith("checkbox")));
+        frame = ClickInRow(frame, "Muffalo", "checkbox", 0);
+        Assert.EndsWith("\"2\"", Lines(frame, "field")[0]);
+        frame = ClickInRow(frame, "Muffalo", "checkbox", 1);
+        Assert.Equal(["on", "on", "off"], Row(frame, "Muffalo").Where(l => l.StartsWith("checkbox")).Select(l => l.Split(' ')[2]));
+        frame = Run("type " + Center(Lines(frame, "field")[0]) + " many", "draw");
+        Assert.EndsWith("\"0\"", Lines(frame, "field")[0]);
+        frame = ClickInRow(frame, "Muffalo", "checkbox", 0);
+        Assert.Empty(Lines(frame, "field"));
+        Assert.Equal(2, Row(frame, "Muffalo").Count(l => l.EndsWith("off disabled")));
     }
 }
