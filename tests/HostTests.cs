@@ -118,4 +118,77 @@ public class HostTests
         Assert.Empty(Lines(frame, "field"));
         Assert.Equal(2, Row(frame, "Muffalo").Count(l => l.EndsWith("off disabled")));
     }
+
+    // The designations column of `pawns`, one entry a pawn.
+    private string Marks() => string.Join(" ", Run("pawns").Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Split(' ')[5]));
+
+    [Fact]
+    public void NewColonyAnimalGetsDefaultAreaAtNextUpdate()
+    {
+        string frame = ManageTab("race Muffalo muffalo", "area Pen", "pawn Muffalo colony 5");
+        ClickInRow(frame, "Muffalo", "texture", 2);
+        Run("tick 1", "pawn Muffalo colony 5", "pawn Muffalo wild 5");
+        Assert.Contains("2 Muffalo colony 5 Unrestricted", Run("pawns"));
+        Run("tick 201");
+        Assert.Equal("1 Muffalo colony 5 Unrestricted -\n2 Muffalo colony 5 Pen -\n3 Muffalo wild 5 Unrestricted -\n", Run("pawns"));
+    }
+
+    [Fact]
+    public void SlaughterAndTamingTowardTheCount()
+    {
+        string frame = ManageTab("race Muffalo muffalo", "pawn Muffalo colony 100", "pawn Muffalo colony 200",
+            "pawn Muffalo colony 300", "pawn Muffalo wild 50", "pawn Muffalo wild 60");
+        frame = ClickInRow(frame, "Muffalo", "checkbox", 0);
+        string field = "type " + Center(Lines(frame, "field")[0]) + " ";
+        Run(field + "1", "tick 1");
+        Assert.Equal("- - - - -", Marks());
+        ClickInRow(frame, "Muffalo", "checkbox", 2);
+        Run("tick 201");
+        Assert.Equal("- Slaughter Slaughter - -", Marks());
+        ClickInRow(frame, "Muffalo", "checkbox", 1);
+        Run(field + "4", "tick 201");
+        Assert.Equal("- - - Tame -", Marks());
+        Run(field + "2", "tick 201");
+        Assert.Equal("- - Slaughter - -", Marks());
+    }
+
+    [Fact]
+    public void SettingsSaveAndLoadWithTheMap()
+    {
+        string[] game = ["race Muffalo muffalo", "area Pen", "pawn Muffalo colony 100", "pawn Muffalo colony 200"];
+        string frame = ManageTab(game);
+        frame = ClickInRow(frame, "Muffalo", "texture", 2);
+        frame = ClickInRow(frame, "Muffalo", "checkbox", 0);
+        Run("type " + Center(Lines(frame, "field")[0]) + " 1");
+        ClickInRow(frame, "Muffalo", "checkbox", 2);
+        string file = Path.GetTempFileName();
+        Run("save " + file);
+
+        host = new Host(Root);
+        Run(game.Append("load " + file).ToArray());
+        string[] row = Row(ManageTab(), "Muffalo");
+        Assert.EndsWith("Pen", row.TakeWhile(l => !l.StartsWith("box")).Last(l => l.StartsWith("texture")));
+        Assert.Contains("field 779,122,116,30 \"1\"", row);
+        Assert.Equal(["on", "off", "on"], row.Where(l => l.StartsWith("checkbox")).Select(l => l.Split(' ')[2]));
+        Run("tick 1");
+        Assert.Equal("- Slaughter", Marks());
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void GenderDialogEditsTheSpeciesSettings()
+    {
+        string frame = ManageTab("race Muffalo muffalo", "pawn Muffalo colony 5");
+        frame = Click(frame, "label", "Muffalo");
+        Assert.Contains("AnimalManager.Dialog_GenderControl", Lines(frame, "window")[1]);
+        frame = Click(frame, "checkbox", "on Gender control");
+        float[] female = RectOf(Lines(frame, "slider")[0]), male = RectOf(Lines(frame, "slider")[1]);
+        Run($"click {female[0] + female[2] / 4} {female[1] + 1}", $"click {male[0] + male[2] * 3 / 4} {male[1] + 1}");
+        frame = Click(frame, "button", "Close");
+        Assert.Single(Lines(frame, "window"));
+        frame = Click(frame, "label", "Muffalo");
+        Assert.Single(Lines(frame, "checkbox", "off Gender control"));
+        Assert.Equal(["0.25", "0.75"], Lines(frame, "slider").Select(l => l.Split(' ')[2]));
+        Assert.Empty(Lines(Run("esc", "draw"), "window", "AnimalManager.Dialog"));
+    }
 }
