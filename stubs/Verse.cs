@@ -1,7 +1,6 @@
 // Stand-in for the game's API (namespace Verse): only what the mod calls, doing the game's work plainly.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using RimWorld;
 using UnityEngine;
@@ -50,7 +49,7 @@ namespace Verse
     {
         public static IEnumerable<T> AllDefs => DefDatabase.all.OfType<T>();
 
-        public static T GetNamed(string defName, bool errorOnFail = true) =>
+        internal static T GetNamed(string defName, bool errorOnFail = true) =>
             (T)DefDatabase.Named(typeof(T), defName) ?? (errorOnFail ? throw new FormatException("no " + typeof(T).Name + " " + defName) : null);
     }
 
@@ -88,7 +87,7 @@ namespace Verse
         public static List<ModContent> LoadedMods = new();
     }
 
-    public static class GenTypes
+    internal static class GenTypes
     {
         public static Type GetTypeInAnyAssembly(string name) =>
             AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
@@ -233,7 +232,7 @@ namespace Verse
 
     public class DesignationManager
     {
-        public List<Designation> allDesignations = new();
+        internal List<Designation> allDesignations = new();
 
         public Designation DesignationOn(Pawn p, DesignationDef def) =>
             allDesignations.FirstOrDefault(d => d.target == p && d.def == def);
