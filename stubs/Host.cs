@@ -155,16 +155,16 @@ namespace Stubs
                     Find.ListerPawns.AllPawns.Add(pawn);
                     return "pawn " + nextPawnId++ + "\n";
                 case "open":
-                    Type windowClass = DefDatabase<MainTabDef>.GetNamed("Animals").windowClass;
-                    Window open = Find.WindowStack.windows.FirstOrDefault(w => w.GetType() == windowClass);
+                    MainTabDef tabDef = DefDatabase<MainTabDef>.GetNamed("Animals");
+                    Window open = Find.WindowStack.windows.FirstOrDefault(w => w.GetType() == tabDef.windowClass);
                     if (open != null)
                     {
                         Find.WindowStack.TryRemove(open);
                     }
                     else
                     {
-                        MainTabWindow tab = (MainTabWindow)Activator.CreateInstance(windowClass);
-                        tab.def = DefDatabase<MainTabDef>.GetNamed("Animals");
+                        MainTabWindow tab = (MainTabWindow)Activator.CreateInstance(tabDef.windowClass);
+                        tab.def = tabDef;
                         Find.WindowStack.Add(tab);
                     }
                     return null;

@@ -18,8 +18,10 @@ namespace Verse
         internal static bool loading;
         internal static XmlElement node;
 
-        internal static XmlElement Child(string label) =>
-            loading ? node[label] : (XmlElement)node.AppendChild(node.OwnerDocument.CreateElement(label));
+        internal static XmlElement Child(string label) => loading ? node[label] : Append(node, label);
+
+        internal static XmlElement Append(XmlElement parent, string label) =>
+            (XmlElement)parent.AppendChild(parent.OwnerDocument.CreateElement(label));
 
         // Runs ExposeData of the given object with the given element as the current node.
         internal static void Expose(IExposable obj, XmlElement element)
@@ -38,7 +40,7 @@ namespace Verse
             loading = false;
             foreach (MapComponent c in map.components)
             {
-                XmlElement li = (XmlElement)list.AppendChild(doc.CreateElement("li"));
+                XmlElement li = Append(list, "li");
                 li.SetAttribute("Class", c.GetType().FullName);
                 Expose(c, li);
             }
@@ -114,7 +116,7 @@ namespace Verse
             {
                 foreach (KeyValuePair<K, V> kv in dict)
                 {
-                    XmlElement li = (XmlElement)list.AppendChild(list.OwnerDocument.CreateElement("li"));
+                    XmlElement li = Scribe.Append(list, "li");
                     Write(li, "key", kv.Key, keyMode);
                     Write(li, "value", kv.Value, valueMode);
                 }
@@ -133,7 +135,7 @@ namespace Verse
 
         private static void Write(XmlElement li, string label, object value, LookMode mode)
         {
-            XmlElement e = (XmlElement)li.AppendChild(li.OwnerDocument.CreateElement(label));
+            XmlElement e = Scribe.Append(li, label);
             if (mode == LookMode.DefReference)
             {
                 e.InnerText = ((Def)value).defName;

@@ -31,7 +31,10 @@ public class HostTests
         return $"{r[0] + r[2] / 2} {r[1] + r[3] / 2}";
     }
 
-    private string Click(string frame, string kind, string text) => Run("click " + Center(Lines(frame, kind, text)[0]), "draw");
+    // Clicks the centre of a printed widget and draws the next frame.
+    private string ClickLine(string line) => Run("click " + Center(line), "draw");
+
+    private string Click(string frame, string kind, string text) => ClickLine(Lines(frame, kind, text)[0]);
 
     // The lines drawn on the row of a species in the table.
     private static string[] Row(string frame, string species)
@@ -41,7 +44,7 @@ public class HostTests
     }
 
     private string ClickInRow(string frame, string species, string kind, int index = 0) =>
-        Run("click " + Center(Row(frame, species).Where(l => l.StartsWith(kind + " ")).ElementAt(index)), "draw");
+        ClickLine(Row(frame, species).Where(l => l.StartsWith(kind + " ")).ElementAt(index));
 
     private string ManageTab(params string[] setup)
     {
@@ -77,7 +80,7 @@ public class HostTests
     {
         string frame = ManageTab("race Muffalo muffalo", "race Cow cow", "pawn Muffalo colony 5", "pawn Cow wild 5");
         Assert.Equal(["Cow", "Muffalo"], Lines(frame, "label").Select(l => l.Split(' ')[2]).Where(t => t is "Cow" or "Muffalo"));
-        frame = Run("click " + Center(Lines(frame, "checkbox")[0]), "draw");
+        frame = ClickLine(Lines(frame, "checkbox")[0]);
         Assert.EndsWith("content 730x90", Lines(frame, "scroll")[0]);
         Assert.Single(Lines(frame, "label", "Muffalo"));
         Assert.Empty(Lines(frame, "label", "Cow"));
