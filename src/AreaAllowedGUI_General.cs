@@ -38,6 +38,7 @@ public static class AreaAllowedGUI_General
         }
 
         Text.WordWrap = true;
+        Text.Font = GameFont.Small;
     }
 
     private static void DoAreaSelector(Rect rect, ThingDef p, Area area)

@@ -23,8 +23,8 @@ namespace AnimalManager
             Scribe_Values.LookValue(ref enableSlaughter, "enableSlaughter");
 
             Scribe_Values.LookValue(ref genderControl, "genderControl", true);
-            Scribe_Values.LookValue(ref minFemale, "minFemale", 0.5f);
-            Scribe_Values.LookValue(ref minMale, "minMale", 0.2f);
+            Scribe_Values.LookValue(ref minFemale, "minFemale", 0.1f);
+            Scribe_Values.LookValue(ref minMale, "minMale", 0.1f);
             Scribe_References.LookReference(ref defaultArea, "defaultAllowedArea");
         }
     }
