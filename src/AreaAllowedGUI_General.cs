@@ -6,34 +6,33 @@ using Verse.Sound;
 namespace AnimalManager;
 public static class AreaAllowedGUI_General
 {
-    public static void DoAllowedAreaSelectors(Rect rect, ThingDef p, AllowedAreaMode mode)
+    public static void DoAllowedAreaSelectors(Rect rect, ThingDef def, AllowedAreaMode mode)
     {
         var allAreas = Find.AreaManager.AllAreas;
-        int num = 1;
+        int selectorCount = 1;
 
         for (int i = 0; i < allAreas.Count; i++)
         {
             if (allAreas[i].AssignableAsAllowed(mode))
             {
-                num++;
+                selectorCount++;
             }
         }
 
-        float width = rect.width / num;
+        float width = rect.width / selectorCount;
         Text.WordWrap = false;
         Text.Font = GameFont.Tiny;
 
-        DoAreaSelector(new Rect(rect.x, rect.y, width, rect.height), p, null);
+        DoAreaSelector(new Rect(rect.x, rect.y, width, rect.height), def, null);
 
-        int num2 = 1;
+        int selectorIndex = 1;
 
         for (int i = 0; i < allAreas.Count; i++)
         {
             if (allAreas[i].AssignableAsAllowed(mode))
             {
-                float floatWidth = num2 * width;
-                DoAreaSelector(new Rect(rect.x + floatWidth, rect.y, width, rect.height), p, allAreas[i]);
-                num2++;
+                DoAreaSelector(new Rect(rect.x + selectorIndex * width, rect.y, width, rect.height), def, allAreas[i]);
+                selectorIndex++;
             }
         }
 
@@ -41,19 +40,19 @@ public static class AreaAllowedGUI_General
         Text.Font = GameFont.Small;
     }
 
-    private static void DoAreaSelector(Rect rect, ThingDef p, Area area)
+    private static void DoAreaSelector(Rect rect, ThingDef def, Area area)
     {
         rect = rect.ContractedBy(1f);
         GUI.DrawTexture(rect, (area == null) ? BaseContent.GreyTex : area.ColorTexture);
         Text.Anchor = TextAnchor.MiddleLeft;
         var text = AreaUtility.AreaAllowedLabel_Area(area);
 
-        Rect rect2 = rect;
-        rect2.xMin += 3f;
-        rect2.yMin += 2f;
-        Widgets.Label(rect2, text);
+        Rect labelRect = rect;
+        labelRect.xMin += 3f;
+        labelRect.yMin += 2f;
+        Widgets.Label(labelRect, text);
 
-        if (AnimalManager.Race_PlayerSettings(p).defaultArea == area)
+        if (AnimalManager.Race_PlayerSettings(def).defaultArea == area)
         {
             Widgets.DrawBox(rect, 2);
         }
@@ -65,9 +64,9 @@ public static class AreaAllowedGUI_General
                 area.MarkForDraw();
             }
 
-            if (Input.GetMouseButton(0) && AnimalManager.Race_PlayerSettings(p).defaultArea != area)
+            if (Input.GetMouseButton(0) && AnimalManager.Race_PlayerSettings(def).defaultArea != area)
             {
-                AnimalManager.Race_PlayerSettings(p).defaultArea = area;
+                AnimalManager.Race_PlayerSettings(def).defaultArea = area;
                 SoundDefOf.DesignateDragStandardChanged.PlayOneShotOnCamera();
             }
         }
