@@ -231,24 +231,24 @@ public class AnimalManager : MapComponent
         }
     }
 
-    public static int NextCount(ThingDef def)
+    public static int ActualQuantity(ThingDef def)
     {
-        List<Pawn> PossiblePawns = new();
+        List<Pawn> countedPawns = new();
         {
             foreach (Pawn p in Find.ListerPawns.AllPawns)
                 if (p.def == def)
                     if (p.Faction == Faction.OfColony)
                     {
                         if (Find.DesignationManager.DesignationOn(p, DesignationDefOf.Slaughter) == null)
-                            PossiblePawns.Add(p);
+                            countedPawns.Add(p);
                     }
                     else
                     {
                         if (Find.DesignationManager.DesignationOn(p, DesignationDefOf.Tame) != null)
-                        { PossiblePawns.Add(p); }
+                        { countedPawns.Add(p); }
                     }
         }
 
-        return PossiblePawns.Count;
+        return countedPawns.Count;
     }
 }

@@ -180,10 +180,10 @@ namespace AnimalManager
             Widgets.Label(headerEnableTameRect, "Header_EnableTame".Translate());
             TooltipHandler.TipRegion(headerEnableTameRect, "Tooltip_EnableTame".Translate());
 
-            Rect headerEnableSlaughtedCorpseHaulingRect =
+            Rect headerEnableSlaughterRect =
                 new Rect(cX[cEnableSlaughter], 0f, cW[cEnableSlaughter], headerHeight);
-            Widgets.Label(headerEnableSlaughtedCorpseHaulingRect, "Header_EnableSlaughter".Translate());
-            TooltipHandler.TipRegion(headerEnableSlaughtedCorpseHaulingRect, "Tooltip_EnableSlaughter".Translate());
+            Widgets.Label(headerEnableSlaughterRect, "Header_EnableSlaughter".Translate());
+            TooltipHandler.TipRegion(headerEnableSlaughterRect, "Tooltip_EnableSlaughter".Translate());
 
             // main body
             Rect viewRect = new Rect(0f, 0f, columnAllWidth, rowAllHeight);
@@ -199,18 +199,18 @@ namespace AnimalManager
                 float curY = 0f; // current Y position
 
                 // draw current animals
-                const float animalOwnWarningHeight = 20f;
+                const float expandButtonSize = 20f;
                 // The button swaps between the collapse and reveal icons; clicking it flips the
                 // flag, and the layout changes on the next frame.
-                Texture2D animalOwnedExpandTex = animalOwnedOpen ? TexButton.Collapse : TexButton.Reveal;
-                if (Widgets.ImageButton(new Rect(0f, curY, animalOwnWarningHeight, animalOwnWarningHeight),
-                    animalOwnedExpandTex))
+                Texture2D expandTex = animalOwnedOpen ? TexButton.Collapse : TexButton.Reveal;
+                if (Widgets.ImageButton(new Rect(0f, curY, expandButtonSize, expandButtonSize),
+                    expandTex))
                 {
                     animalOwnedOpen = !animalOwnedOpen;
                 }
 
                 Widgets.Label(
-                    new Rect(animalOwnWarningHeight, curY, columnAllWidth - animalOwnWarningHeight, rowHeight),
+                    new Rect(expandButtonSize, curY, columnAllWidth - expandButtonSize, rowHeight),
                     "OwnedAnimals".Translate());
                 curY += rowHeight;
                 if (animalOwnedOpen)
@@ -220,15 +220,15 @@ namespace AnimalManager
                 }
 
                 // draw non-current animals
-                animalOwnedExpandTex = animalNotOwnedOpen ? TexButton.Collapse : TexButton.Reveal;
-                if (Widgets.ImageButton(new Rect(0f, curY, animalOwnWarningHeight, animalOwnWarningHeight),
-                    animalOwnedExpandTex))
+                expandTex = animalNotOwnedOpen ? TexButton.Collapse : TexButton.Reveal;
+                if (Widgets.ImageButton(new Rect(0f, curY, expandButtonSize, expandButtonSize),
+                    expandTex))
                 {
                     animalNotOwnedOpen = !animalNotOwnedOpen;
                 }
 
                 Widgets.Label(
-                    new Rect(animalOwnWarningHeight, curY, columnAllWidth - animalOwnWarningHeight, rowHeight),
+                    new Rect(expandButtonSize, curY, columnAllWidth - expandButtonSize, rowHeight),
                     "NotOwnedAnimals".Translate());
                 curY += rowHeight;
                 if (animalNotOwnedOpen)
@@ -310,18 +310,18 @@ namespace AnimalManager
 
             // desired quantity text box
             var quantityLimited = raceSettings.desiredQuantity != AnimalManager.UNRESTRICTED_QUANTITY;
-            // 24 is also the checkbox size passed below, so each tooltip region covers exactly one
-            // checkbox.
-            const int quantityLimitCheckBoxSize = 24;
+            // The tame and slaughter checkboxes get the same size, so each tooltip region covers
+            // exactly one checkbox.
+            const int checkBoxSize = 24;
             Widgets.Checkbox(new Vector2(cX[cDesiredQuantity], 0f),
                 ref quantityLimited);
             TooltipHandler.TipRegion(
-                new Rect(cX[cDesiredQuantity], 0f, quantityLimitCheckBoxSize, quantityLimitCheckBoxSize),
+                new Rect(cX[cDesiredQuantity], 0f, checkBoxSize, checkBoxSize),
                 "Tooltip_DesiredQuantity".Translate());
             // The number field fills the rest of the column after the checkbox: 140 - 24 = 116
             // pixels wide, starting at x 504.
-            var quantityTextRect = new Rect(cX[cDesiredQuantity] + quantityLimitCheckBoxSize, 0f,
-                cW[cDesiredQuantity] - quantityLimitCheckBoxSize, rowHeight);
+            var quantityTextRect = new Rect(cX[cDesiredQuantity] + checkBoxSize, 0f,
+                cW[cDesiredQuantity] - checkBoxSize, rowHeight);
             // Runs on the frame the box is unchecked. It stores the unrestricted marker and turns
             // off taming and slaughter, because both need a target count.
             if (!quantityLimited && raceSettings.desiredQuantity != AnimalManager.UNRESTRICTED_QUANTITY)
@@ -334,10 +334,10 @@ namespace AnimalManager
             if (quantityLimited)
             {
                 // Runs on the frame the box is checked. It replaces the unrestricted marker with
-                // AnimalManager.NextCount(def), so the field starts from a concrete number.
+                // AnimalManager.ActualQuantity(def), so the field starts from a concrete number.
                 if (raceSettings.desiredQuantity == AnimalManager.UNRESTRICTED_QUANTITY)
                 {
-                    raceSettings.desiredQuantity = AnimalManager.NextCount(def);
+                    raceSettings.desiredQuantity = AnimalManager.ActualQuantity(def);
                 }
 
                 // The field rewrites desiredQuantity in place on every frame it is drawn.
@@ -345,15 +345,16 @@ namespace AnimalManager
             }
 
             // enable tame designation
-            Widgets.Checkbox(new Vector2(cX[cEnableTame], 0f), ref raceSettings.enableTame, 24, !quantityLimited);
-            TooltipHandler.TipRegion(new Rect(cX[cEnableTame], 0f, quantityLimitCheckBoxSize, quantityLimitCheckBoxSize),
+            Widgets.Checkbox(new Vector2(cX[cEnableTame], 0f), ref raceSettings.enableTame, checkBoxSize,
+                !quantityLimited);
+            TooltipHandler.TipRegion(new Rect(cX[cEnableTame], 0f, checkBoxSize, checkBoxSize),
                 "Tooltip_EnableTame".Translate());
 
             // enable slaughter designation
-            Widgets.Checkbox(new Vector2(cX[cEnableSlaughter], 0f), ref raceSettings.enableSlaughter, 24,
+            Widgets.Checkbox(new Vector2(cX[cEnableSlaughter], 0f), ref raceSettings.enableSlaughter, checkBoxSize,
                 !quantityLimited);
             TooltipHandler.TipRegion(
-                new Rect(cX[cEnableSlaughter], 0f, quantityLimitCheckBoxSize, quantityLimitCheckBoxSize),
+                new Rect(cX[cEnableSlaughter], 0f, checkBoxSize, checkBoxSize),
                 "Tooltip_EnableSlaughter".Translate());
 
             GUI.EndGroup();
@@ -370,13 +371,13 @@ namespace AnimalManager
                 .ToList();
 
             // owned animals
-            var animalsOwned =
+            var ownedPawns =
                 Find.ListerPawns.PawnsInFaction(Faction.OfColony)
                     .Where(p => p.RaceProps.Animal)
                     .OrderBy(p => p.def.label)
                     .ToList();
             animalOwned = new List<ThingDef>();
-            foreach (var animal in animalsOwned)
+            foreach (var animal in ownedPawns)
             {
                 // Several colony animals can share a species. The Contains check adds each def
                 // only once, at its first sorted position.
