@@ -13,8 +13,8 @@ public class Dialog_GenderControl : Window
 
     public override void DoWindowContents(Rect inRect)
     {
-        this.doCloseX = true;
-        this.closeOnEscapeKey = true;
+        doCloseX = true;
+        closeOnEscapeKey = true;
         closeOnClickedOutside = true;
         doCloseButton = true;
         absorbInputAroundWindow = true;

@@ -33,15 +33,15 @@ namespace AnimalManager
                 Vector2 fullSize = new Vector2(100, 100);
 
                 // Get widest and hightest.
-                Vector2 iPA = tabAnimalPawns.InitialWindowSize;
-                Vector2 iAR = tabAnimalRaces.InitialWindowSize;
+                Vector2 pawnsTabSize = tabAnimalPawns.InitialWindowSize;
+                Vector2 racesTabSize = tabAnimalRaces.InitialWindowSize;
 
-                fullSize.x = ((iPA.x > iAR.x)) ? iPA.x : iAR.x;
-                fullSize.y = ((iPA.y > iAR.y)) ? iPA.y : iAR.y;
+                fullSize.x = (pawnsTabSize.x > racesTabSize.x) ? pawnsTabSize.x : racesTabSize.x;
+                fullSize.y = (pawnsTabSize.y > racesTabSize.y) ? pawnsTabSize.y : racesTabSize.y;
 
                 // Add borders
                 fullSize.x += windowBorder * 2 + tabBorder * 2;
-                fullSize.y += (windowBorder * 2 + tabBorder * 2 + tabRecordHeight);
+                fullSize.y += windowBorder * 2 + tabBorder * 2 + tabRecordHeight;
 
                 // Return
                 return fullSize;
@@ -88,14 +88,14 @@ namespace AnimalManager
             contractedRect.yMin += tabRecordHeight;
             Widgets.DrawMenuSection(contractedRect);
 
-            List<TabRecord> tabRecord = new();
+            List<TabRecord> tabRecords = new();
             TabRecord trPawns = new("Tab_AllAnimal".Translate(), () => { actualTab = Tab.TAB_PAWNS; }, actualTab == Tab.TAB_PAWNS);
             TabRecord trRaces = new("Tab_ManageAnimal".Translate(), () => { actualTab = Tab.TAB_RACES; }, actualTab == Tab.TAB_RACES);
 
-            tabRecord.Add(trPawns);
-            tabRecord.Add(trRaces);
+            tabRecords.Add(trPawns);
+            tabRecords.Add(trRaces);
 
-            TabDrawer.DrawTabs(contractedRect, tabRecord);
+            TabDrawer.DrawTabs(contractedRect, tabRecords);
 
             Rect tabsRect = contractedRect.ContractedBy(tabBorder);
 
@@ -119,7 +119,7 @@ namespace AnimalManager
         // Use the Animals tab of another mod if one replaces it, otherwise the vanilla one.
         private static Window InitOriginalTab()
         {
-            var mods = Verse.LoadedModManager.LoadedMods;
+            var mods = LoadedModManager.LoadedMods;
             Type mostImpactful = typeof(MainTabWindow_Animals);
 
             foreach (var mod in mods)
