@@ -20,7 +20,7 @@ public class AnimalManager : MapComponent
 
     // Key: race
     // Value: settings for this race
-    private Dictionary<ThingDef, Race_PlayerSettings> map = new();
+    private Dictionary<ThingDef, Race_PlayerSettings> raceSettings = new();
 
     // Singleton pattern.
     public static AnimalManager Instance
@@ -41,7 +41,7 @@ public class AnimalManager : MapComponent
     {
         base.ExposeData();
 
-        Scribe_Collections.LookDictionary(ref map, "raceSettings", LookMode.DefReference, LookMode.Deep);
+        Scribe_Collections.LookDictionary(ref raceSettings, "raceSettings", LookMode.DefReference, LookMode.Deep);
     }
 
     public static Race_PlayerSettings Race_PlayerSettings(ThingDef pawnDef)
@@ -54,13 +54,13 @@ public class AnimalManager : MapComponent
         AnimalManager manager = Instance;
         try
         {
-            return manager.map[pawnDef];
+            return manager.raceSettings[pawnDef];
         }
         // not created, create and return a default one.
         catch (KeyNotFoundException)
         {
             Race_PlayerSettings rps = new();
-            manager.map[pawnDef] = rps;
+            manager.raceSettings[pawnDef] = rps;
             return rps;
         }
     }
@@ -103,7 +103,7 @@ public class AnimalManager : MapComponent
     private void ManageDesiredQuantity()
     {
         Dictionary<ThingDef, List<Pawn>> pawnCollection = [];
-        foreach (var it in map)
+        foreach (var it in raceSettings)
             if (it.Value.desiredQuantity != UNRESTRICTED_QUANTITY)
                 pawnCollection.Add(it.Key, []);
 
@@ -116,7 +116,7 @@ public class AnimalManager : MapComponent
         // actual population includes colony pawns not marked for slaughter and pawns marked for taming.
         foreach (KeyValuePair<ThingDef, List<Pawn>> kvp in pawnCollection)
         {
-            Race_PlayerSettings settings = map[kvp.Key];
+            Race_PlayerSettings settings = raceSettings[kvp.Key];
             int actualQuantity = 0;
 
             foreach (Pawn p in kvp.Value)
