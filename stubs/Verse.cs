@@ -49,8 +49,8 @@ namespace Verse
     {
         public static IEnumerable<T> AllDefs => DefDatabase.all.OfType<T>();
 
-        internal static T GetNamed(string defName, bool errorOnFail = true) =>
-            (T)DefDatabase.Named(typeof(T), defName) ?? (errorOnFail ? throw new FormatException("no " + typeof(T).Name + " " + defName) : null);
+        internal static T GetNamed(string defName) =>
+            (T)DefDatabase.Named(typeof(T), defName) ?? throw new FormatException("no " + typeof(T).Name + " " + defName);
     }
 
     // A loaded mod (the game itself first) and its own defs.
